@@ -61,6 +61,7 @@ namespace WaveShooter.Level
                 if (spawn)
                 {
                     var player = Instantiate(PlayerPrefab, spawn.transform, true);
+                    _numAlivePlayers++;
                     player.name = "Player" + mapping.name.FirstOrDefault(char.IsDigit);
                     player.GetComponent<Player>().ControllerMapping = mapping;
                     player.transform.parent = null;
@@ -91,7 +92,7 @@ namespace WaveShooter.Level
             var monster = FindObjectsOfType<Monster>();
             foreach (var m in monster)
             {
-                Destroy(m);
+                Destroy(m.gameObject);
             }
             var camera = GameObject.Find("/PlayerCamera");
             camera.SendMessage("ReloadPlayers");
