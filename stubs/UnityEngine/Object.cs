@@ -183,7 +183,7 @@ namespace UnityEngine
         {
             Time.Frame++;
             Input.NextFrame();
-            var components = Objects.Where(g => g.IsLive).SelectMany(g => g.Components).ToList();
+            var components = Object.FindObjectsOfType<Component>();
             components.OfType<Rigidbody>().ToList().ForEach(r => r.Step());
             components.OfType<AI.NavMeshAgent>().ToList().ForEach(a => a.Step());
             var behaviours = components.OfType<MonoBehaviour>().ToList();
