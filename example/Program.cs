@@ -39,8 +39,6 @@ namespace WaveShooter.Example
             var player = Prefab("Player");
             var script = player.AddComponent<Player>();
             script.AttackParticleSystem = attack;
-            script.FallHeight = -1;
-            script.DeadHeight = -10;
             script.PlayerSpeed = 25;
             script.PushForce = 10;
             player.AddComponent<Rigidbody>().drag = 5;

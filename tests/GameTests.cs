@@ -42,13 +42,13 @@ namespace WaveShooter.Tests
             var player1 = GameObject.Find("Player1");
             var player2 = GameObject.Find("Player2");
             var mapping1 = player1.GetComponent<Player>().ControllerMapping;
-            Run("150 P1Horizontal=-1");
+            Run("360 P1Horizontal=-1");
             Assert.InRange(player1.transform.localScale.x, 0.01f, 0.99f); // falling, it shrinks
-            Run("150");
+            Run("300");
             Assert.False(player1);
             Assert.Equal(4, mapping1.Score); // Player2 is up, so the wave goes on
             Assert.Equal(3, Find("PlayerCamera").position.x, 2); // following Player2 alone
-            Run("150 P1Horizontal=0 P2Horizontal=1");
+            Run("400 P1Horizontal=0 P2Horizontal=1");
             Run("150 P2Horizontal=0");
             Assert.False(player2);
             Assert.Empty(All<NavMeshAgent>()); // the old wave's monsters are gone

@@ -24,8 +24,8 @@ namespace WaveShooter
         private Animator _animator;
 
         public float PlayerSpeed = 1f;
-        public float FallHeight = 8; // At which height does the player start falling?
-        public float DeadHeight = 30; // At which height is the player considered dead?
+        public float FallHeight = -8; // At which height does the player start falling?
+        public float DeadHeight = -30; // At which height is the player considered dead?
         public float AttackTimeout = 1f;
         public int PushForce = 3;
         public float UpPushMultiplier = 0.6f;
