@@ -14,8 +14,7 @@ namespace WaveShooter
         [HideInInspector]
         public bool IsDead;
 
-        public ControllerMapping
-            ControllerMapping;
+        public ControllerMapping ControllerMapping;
 
         public float TriggerThreshold = 0f;
         private Rigidbody _rigidbody;
@@ -53,8 +52,8 @@ namespace WaveShooter
             }
             else if (transform.position.y < FallHeight)
             {
-                float i = (transform.position.y + FallHeight)/(DeadHeight + FallHeight);
-                float scale = Mathf.Lerp(1, 0, i);
+                float fallProgress = (transform.position.y + FallHeight)/(DeadHeight + FallHeight);
+                float scale = Mathf.Lerp(1, 0, fallProgress);
                 transform.localScale = Vector3.one*scale;
                 _rigidbody.drag = 0; // Avoid weird movement
             }
