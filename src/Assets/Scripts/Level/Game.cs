@@ -68,9 +68,9 @@ namespace WaveShooter.Level
                     player.transform.position = spawn.transform.position;
                     player.layer = LayerMask.NameToLayer(mapping.PlayerLayer); //Set player layer (collission)
                     //Set player color (arrow)
-                    var arrowMaterial = player.transform.FindChild("Arrow").GetComponent<MeshRenderer>();
-                    arrowMaterial.material = new Material(arrowMaterial.sharedMaterial);
-                    arrowMaterial.material.SetColor("_TintColor", mapping.Color);
+                    var arrowRenderer = player.transform.FindChild("Arrow").GetComponent<MeshRenderer>();
+                    arrowRenderer.material = new Material(arrowRenderer.sharedMaterial);
+                    arrowRenderer.material.SetColor("_TintColor", mapping.Color);
                 }
             }
             var camera = GameObject.Find("PlayerCamera");
@@ -89,8 +89,8 @@ namespace WaveShooter.Level
             {
                 Destroy(p);
             }
-            var monster = FindObjectsOfType<Monster>();
-            foreach (var m in monster)
+            var monsters = FindObjectsOfType<Monster>();
+            foreach (var m in monsters)
             {
                 Destroy(m.gameObject);
             }
