@@ -33,10 +33,10 @@ namespace WaveShooter.Level
         {
             float size;
 
-            Vector3 cameraDistance = new Vector3(boundingBox.x + boundingBox.width, 0, boundingBox.y + boundingBox.height);
-            Vector3 distanceToCamera = _camera.WorldToViewportPoint(cameraDistance);
+            Vector3 boundingBoxCorner = new Vector3(boundingBox.x + boundingBox.width, 0, boundingBox.y + boundingBox.height);
+            Vector3 cornerOnViewport = _camera.WorldToViewportPoint(boundingBoxCorner);
 
-            if (distanceToCamera.x >= distanceToCamera.y)
+            if (cornerOnViewport.x >= cornerOnViewport.y)
             {
                 size = Mathf.Abs(boundingBox.width) / _camera.aspect / 2;
             }
@@ -68,9 +68,8 @@ namespace WaveShooter.Level
         private Vector3 MoveCameraPosition(ref Rect boundingBox)
         {
             var center = boundingBox.center;
-            var position1 = transform.position;
-            var position2 = new Vector3(center.x, transform.position.y, center.y);
-            return Vector3.MoveTowards(position1, position2, Time.deltaTime * 10);
+            var target = new Vector3(center.x, transform.position.y, center.y);
+            return Vector3.MoveTowards(transform.position, target, Time.deltaTime * 10);
         }
     }
 }
